@@ -1,0 +1,366 @@
+using UnityEngine;
+
+using System.Collections;
+using System.Collections.Generic;
+
+using UnityEngine.UI;
+using UnityStandardAssets.Characters.FirstPerson;
+
+public enum GunType
+{
+    None,
+    AK47,
+    MP5,
+    M16,
+    MK11,
+    M9,
+    Knife
+}
+
+/// <summary>
+/// Reads input for the player, drives the animator on the current weapon, and refreshes the HUD
+/// text every frame.
+/// </summary>
+public class Player : MonoBehaviour
+{
+    //This class will be all about detecting player actions and modifying variables accordingly.
+
+    private bool oneShot_dead;
+
+    public int points;
+    public PlayerSlot currentWeapon;
+    public GunType primaryWeapon;
+    public GunType secondaryWeapon;
+    public GunType meleeWeapon = GunType.Knife;
+
+	public string[] gunSettings;
+
+    public GunSelection gunSelection;
+
+    private Text healthText;
+    private Text ammoText;
+    private Text magazineText;
+    private Text pointsText;
+    private Text roundNumberText;
+    private Text zombieCountText;
+
+    private GameObject HUDClone;
+    private ZombieOrganizer zo;
+    private Contents itemStats;
+
+    // Use this for initialization
+    void Awake () {
+        // Must run in Awake so the weapons exist before Start switches slots and before Update
+        // reads their ammo.
+        gunSelection.AddWeaponsToInventory(primaryWeapon, secondaryWeapon, meleeWeapon, gunSettings);
+        SpawnHUD();
+        zo = GameObject.FindGameObjectWithTag("ZombieOrganizer").GetComponent<ZombieOrganizer>();              
+    }
+
+    void Start()
+    {
+        SwitchCurrentGun(currentWeapon);
+        HUDClone.GetComponent<Contents>().SetPlayer(this.gameObject);
+    }
+	
+	void Update ()
+    {
+        // The inspector fields are mirrored from GunSelection every frame; values set on them at
+        // runtime are overwritten.
+        currentWeapon = gunSelection.currentSlot;
+        primaryWeapon = gunSelection.GetGunTypeFromSlot(PlayerSlot.primary);
+        secondaryWeapon = gunSelection.GetGunTypeFromSlot(PlayerSlot.secondary);
+        meleeWeapon = gunSelection.GetGunTypeFromSlot(PlayerSlot.melee);
+
+        GunID z = gunSelection.GetGunIDFromCurrentSlot();
+        Health h = GetComponent<Health>();
+        CursorLock cl = HUDClone.GetComponent<CursorLock>();
+        Contents c = HUDClone.GetComponent<Contents>();
+
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            c.Escape();
+            MouseSettings();
+        }
+
+        if (h.isAlive && cl.lockCursor)
+        {
+            float forwardSpeed = Input.GetAxis("Vertical");
+            float horizontalSpeed = Input.GetAxis("Horizontal");
+
+            // Uses whichever axis is stronger, so diagonal input drives the Speed parameter with
+            // its larger part.
+            if (forwardSpeed > 0 || horizontalSpeed > 0)
+            {
+                if (forwardSpeed > horizontalSpeed)
+                {
+                    WeaponAnimation("float","Speed", forwardSpeed, "movement");
+                }
+                else if (forwardSpeed < horizontalSpeed)
+                {
+                    WeaponAnimation("float", "Speed", horizontalSpeed, "movement");
+                }
+                else
+                {
+                    WeaponAnimation("float", "Speed", forwardSpeed, "movement");
+                }
+            }
+                        
+            // This runs after the block above; when one axis is positive and the other negative,
+            // this block's value overwrites the first.
+            if (forwardSpeed < 0 || horizontalSpeed < 0)
+            {
+                if (forwardSpeed < horizontalSpeed)
+                {
+                    WeaponAnimation("float", "Speed", forwardSpeed, "movement");
+                }
+                else if (forwardSpeed > horizontalSpeed)
+                {
+                    WeaponAnimation("float", "Speed", horizontalSpeed, "movement");
+                }
+                else
+                {
+                    WeaponAnimation("float", "Speed", horizontalSpeed, "movement");
+                }
+            }
+            
+            if (Input.GetKeyDown(KeyCode.LeftShift))
+            {
+                WeaponAnimation("float", "SprintMultiplier", 2f);
+            }
+
+            if (Input.GetKeyUp(KeyCode.LeftShift))
+            {
+                WeaponAnimation("float", "SprintMultiplier", 1f);
+            }
+
+            if (Input.GetButtonDown("Jump"))
+            {
+                StartCoroutine(Jump());
+            }
+            
+            if (Input.GetMouseButton(0))
+            {
+                if (z.currentAmmo > 0)
+                {
+                    WeaponAnimation("bool", "isShooting", true);
+                }
+                else
+                {
+                    WeaponAnimation("bool", "isShooting", false);
+                }
+            }
+
+            if (Input.GetMouseButtonUp(0))
+            {
+                WeaponAnimation("bool", "isShooting", false);
+            }
+            // A reload is allowed only when the magazine is not full and at least one spare
+            // magazine is left. Only the animation is started here.
+            if (Input.GetKeyDown(KeyCode.R) && z.currentAmmo != z.startAmmo && z.currentMagazine != 0)
+            {
+                StartCoroutine(Reload());
+            }
+
+            if (Input.GetMouseButtonDown(1))
+            {
+                
+                WeaponAnimation("bool", "isZoomingIn", true);
+            }
+
+            if (Input.GetMouseButtonUp(1))
+            {
+                WeaponAnimation("bool", "isZoomingIn", false);
+            }
+
+            if (Input.GetKeyDown(KeyCode.Alpha1))
+            {
+                SwitchCurrentGun(PlayerSlot.primary);
+            }
+
+            if (Input.GetKeyDown(KeyCode.Alpha2))
+            {
+                SwitchCurrentGun(PlayerSlot.secondary);
+            }
+        }
+        else if (!h.isAlive && cl.lockCursor && !oneShot_dead)
+        {
+            oneShot_dead = true;
+            cl.SetCursorLock(false);
+            c.SetObjectsActiveStatus(true,"dead_panel");
+            MouseSettings();
+        }
+
+        healthText.text = "Health: " + GetComponent<Health>().currentHealth.ToString();
+        ammoText.text = "Ammo: " + z.currentAmmo + "/" + z.startAmmo;
+        magazineText.text = "Magazines: " + z.currentMagazine + "/" + z.startMagazine;
+        pointsText.text = "Points: " + points.ToString();
+        roundNumberText.text = "Round Number: " + zo.roundNumber;
+        // "left" means zombies not yet killed this round, counting the ones still alive and the
+        // ones not yet spawned.
+        zombieCountText.text = zo.currentlyAlive + " Alive / " + zo.currentlyDead + " Dead (" + (zo.zombiesToBeSpawned - zo.currentlyDead) + " left).";
+    }
+
+    public IEnumerator Jump()
+    {
+        WeaponAnimation("bool", "isJumping", true);
+        yield return new WaitForSeconds(1);
+        WeaponAnimation("bool", "isJumping", false);
+    }
+
+    public IEnumerator Reload()
+    {
+        WeaponAnimation("bool", "isReloading", true);
+        yield return new WaitForSeconds(GetReloadTime());
+        WeaponAnimation("bool", "isReloading", false);
+    }
+
+    /// <summary>
+    /// The animType string picks the Animator setter. For "float", a second value of "movement"
+    /// means the magnitude is used, so negative axis input still plays the movement animation.
+    /// </summary>
+    public void WeaponAnimation(string animType, string animKey, params object[] value)
+    {
+        GameObject z = gunSelection.GetGunIDFromCurrentSlot().gameObject;
+        Animator b = z.GetComponent<Animator>();
+
+        if (animType == "bool")
+        {
+            // The value's boxed type must match exactly; passing 1 (an int) where a float is
+            // expected throws an InvalidCastException.
+            b.SetBool(animKey, (bool)value[0]);
+        }
+        if (animType == "int")
+        {
+            b.SetInteger(animKey, (int)value[0]);
+        }
+        if (animType == "float")
+        {
+            if (value.Length > 1)
+            {
+                if (value[1].ToString() == "movement")
+                {
+                    float forwardSpeed = (float)value[0];
+                    if (forwardSpeed < 0)
+                    {
+                        b.SetFloat(animKey, -forwardSpeed);
+                    }
+                    else
+                    {
+                        b.SetFloat(animKey, forwardSpeed);
+                    }
+                }
+            }
+            else
+            {
+                b.SetFloat(animKey, (float)value[0]);
+            }
+            
+        }
+        if (animType == "trigger")
+        {
+            b.SetTrigger(animKey);
+        }
+    }
+
+    public void SwitchCurrentGun(PlayerSlot slot)
+    {
+        gunSelection.SwitchWeaponSlot(slot);
+    }
+
+    public void PointsChange(int value)
+    {
+        points += value;
+    }
+
+    /// <summary>
+    /// Loads the HUD prefab and finds its text fields by the GameObject names in Contents.objects.
+    /// A field whose name is missing stays null, and Update will then throw.
+    /// </summary>
+    public void SpawnHUD()
+    {
+        GameObject z = (Resources.Load("HUD")) as GameObject;
+        HUDClone = Instantiate(z) as GameObject;
+        Contents contents = HUDClone.GetComponent<Contents>();
+
+        foreach (GameObject a in contents.objects)
+        {
+            string s = a.name;
+            if (s == "HealthText")
+            {
+                healthText = a.GetComponent<Text>();
+            }
+            if (s == "AmmoText")
+            {
+                ammoText = a.GetComponent<Text>();
+            }
+            if (s == "MagazineText")
+            {
+                magazineText = a.GetComponent<Text>();
+            }
+            if (s == "PointsText")
+            {
+                pointsText = a.GetComponent<Text>();
+            }
+            if (s == "ItemStats")
+            {
+                itemStats = a.GetComponent<Contents>();
+            }
+            if (s == "RoundNumberText")
+            {
+                roundNumberText = a.GetComponent<Text>();
+            }
+            if (s == "ZombieCountText")
+            {
+                zombieCountText = a.GetComponent<Text>();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Reload time in seconds for each gun type, used as the animation wait. Knife and None give 0.
+    /// </summary>
+    public float GetReloadTime()
+    {
+        GunType type = gunSelection.GetGunTypeFromSlot(currentWeapon);
+        float f = 0;
+        switch (type)
+        {
+            case GunType.AK47:
+                f = 3.167f;
+                    break;
+            case GunType.MP5:
+                f = 3.333f;
+                break;
+            case GunType.M9:
+                f = 2.5f;
+                break;
+            case GunType.M16:
+                f = 3.333f;
+                break;
+            case GunType.MK11:
+                f = 3.1f;
+                break;
+        }
+        return f;
+    }
+
+    public Contents GetItemStatsHUD()
+    {
+        return itemStats;
+    }
+
+    /// <summary>
+    /// Enables movement, character control and the weapon animator exactly when the cursor is
+    /// locked, so opening a menu freezes the player.
+    /// </summary>
+    public void MouseSettings()
+    {
+        CursorLock cl = HUDClone.GetComponent<CursorLock>();
+        GunID z = GetComponentInChildren<GunSelection>().GetGunIDFromCurrentSlot();
+        Animator b = z.gameObject.GetComponent<Animator>();
+        GetComponent<FirstPersonController>().enabled = cl.lockCursor;
+        GetComponent<CharacterController>().enabled = cl.lockCursor;
+        b.enabled = cl.lockCursor;
+    }
+}
