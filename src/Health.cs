@@ -1,6 +1,12 @@
 using UnityEngine;
 using UnityStandardAssets.Characters.FirstPerson;
 
+public enum EntityType
+{
+    player,
+    zombie
+}
+
 /// <summary>
 /// Tracks hit points for a player or a zombie and applies the effects of death every frame, not
 /// once.

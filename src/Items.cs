@@ -1,5 +1,10 @@
 using UnityEngine;
 
+public enum ItemType
+{
+    Weapon
+}
+
 /// <summary>
 /// A shop object. Looking at it shows its stats, and buying a weapon item puts it into the given
 /// slot with its own settings.

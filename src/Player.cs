@@ -17,6 +17,13 @@ public enum GunType
     Knife
 }
 
+public enum PlayerSlot
+{
+    primary,
+    secondary,
+    melee
+}
+
 /// <summary>
 /// Reads input for the player, drives the animator on the current weapon, and refreshes the HUD
 /// text every frame.

@@ -3,6 +3,14 @@ using System.Collections;
 
 using System.Collections.Generic;
 
+public static class IEnumerableExtension
+{
+    public static List<T> ToList<T>(this IEnumerable<T> source)
+    {
+        return new List<T>(source);
+    }
+}
+
 /// <summary>
 /// Runs rounds. Round n spawns n*5 zombies, one every 3 seconds, each at a free spawn point.
 /// </summary>
