@@ -39,12 +39,14 @@ public class Contents : MonoBehaviour {
 
     public void HUDSettings()
     {
-        // GetSpecificObject returns null on no match, so "Resume" and "Retry" must be in objects.
+        // GetSpecificObject returns null on no match, so "Resume", "Retry" and "Quit" must be in objects.
         Button resume = GetSpecificObject("Resume").GetComponent<Button>();
         Button retry = GetSpecificObject("Retry").GetComponent<Button>();
+        Button quit = GetSpecificObject("Quit").GetComponent<Button>();
 
         resume.onClick.AddListener(() => Resume());
         retry.onClick.AddListener(() => Retry());
+        quit.onClick.AddListener(() => Quit());
     }
 
     /// <summary>
