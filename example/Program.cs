@@ -136,17 +136,18 @@ public static class Host
             return "(quit)";
         }
         Contents hud = Hud();
-        var texts = hud.objects.Concat(hud.GetSpecificObject("ItemStats").GetComponent<Contents>().objects)
+        Player player = Player();
+        var texts = hud.objects.Concat(player.GetItemStatsHUD().objects)
             .Where(o => o.activeInHierarchy && o.GetComponent<Text>() != null).Select(o => o.GetComponent<Text>().text);
         var shown = hud.objects.Where(o => o.activeInHierarchy && o.GetComponent<Text>() == null).Select(o => o.name
             + (o.GetComponent<Image>() != null ? " (" + ColorName(o.GetComponent<Image>().color) + ")" : ""));
-        GunID gun = Gun();
+        GunID gun = player.gunSelection.GetGunIDFromCurrentSlot();
         Animator animator = gun.GetComponent<Animator>();
         var lines = new[]
         {
             "HUD: " + string.Join(" | ", texts),
             "Showing: " + string.Join(", ", shown) + " | Cursor: " + Cursor.lockState + " | Time scale: " + Time.timeScale,
-            "Gun: " + gun.type + " in " + Player().gunSelection.currentSlot + (gun.gameObject.activeSelf ? "" : " (hidden)")
+            "Gun: " + gun.type + " in " + player.gunSelection.currentSlot + (gun.gameObject.activeSelf ? "" : " (hidden)")
                 + " | Animator" + (animator.enabled ? "" : " (off)") + ": " + string.Join(" ", animator.parameters.Select(p => p.Key + "=" + p.Value)),
             "Sounds playing: " + Engine.scene.Count(g => g.GetComponent<AudioSource>()?.isPlaying == true),
         }.Concat(Engine.scene.Where(g => g.GetComponent<Zombie>() != null).Select(g => g.name + " at " + Format(g.transform.position)
