@@ -100,6 +100,8 @@ public class Contents : MonoBehaviour {
 
     public void Retry()
     {
+        // Retry can be pressed while paused, so time runs again in the reloaded scene.
+        Time.timeScale = 1;
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
 

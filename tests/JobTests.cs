@@ -218,9 +218,10 @@ public class JobTests : SceneTest
         Assert.Equal((CursorLockMode.None, true, false), (Cursor.lockState, Shows("DeadPanel"), Shows("HealthText")));
         Assert.False(player.GetComponent<FirstPersonController>().enabled || player.GetComponent<CharacterController>().enabled || Host.Gun().gameObject.activeSelf);
 
-        Play("click Retry");
+        // Escape twice pauses over the dead panel; Retry from there starts the scene with time running.
+        Play("press Escape", "press Escape", "click Retry");
         Assert.NotSame(player, Host.Player());
-        Assert.Equal(("Health: 100", false), (Text("HealthText"), Shows("DeadPanel")));
+        Assert.Equal(("Health: 100", false, 1f), (Text("HealthText"), Shows("DeadPanel"), Time.timeScale));
 
         Host.Player().GetComponent<Health>().AdjustHealth(-100);
         Play("wait 2", "click Quit");
