@@ -60,11 +60,18 @@ public class GunSelection : MonoBehaviour {
 
     /// <summary>
     /// Replaces the weapon in one slot with a newly spawned gun, destroys the old one, switches to
-    /// that slot, then applies the bought settings.
+    /// that slot, then applies the bought settings. A gun with no prefab changes nothing.
     /// </summary>
     public void SetWeaponsToInventory(GunType gun, PlayerSlot slot, params string[] values)
     {
-        GunID z = SpawnNewWeapon(gun).GetComponent<GunID>();
+        GameObject spawned = SpawnNewWeapon(gun);
+
+        if (spawned == null)
+        {
+            return;
+        }
+
+        GunID z = spawned.GetComponent<GunID>();
         // Hides the weapon that is showing before the swap; this throws if the current slot is
         // empty.
         GetGunIDFromCurrentSlot().gameObject.SetActive(false);
@@ -336,7 +343,7 @@ public class GunSelection : MonoBehaviour {
 
     /// <summary>
     /// Loads the prefab named for the gun type from Resources and parents it to this object. Knife
-    /// and None have no path, so Resources.Load gets null and Instantiate throws.
+    /// and None have no path, so nothing is spawned and null is returned.
     /// </summary>
     public GameObject SpawnNewWeapon(GunType type)
     {
@@ -361,6 +368,12 @@ public class GunSelection : MonoBehaviour {
         if (type == GunType.M9)
         {
             path = "b_M9_anim";
+        }
+
+        if (path == null)
+        {
+            Debug.Log("No prefab for gun " + type.ToString() + ". Nothing spawned.");
+            return null;
         }
 
         GameObject Clone = Instantiate(Resources.Load(path) as GameObject, gameObject.transform) as GameObject;
