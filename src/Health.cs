@@ -66,14 +66,18 @@ public class Health : MonoBehaviour {
             
             if (entityType == EntityType.player)
             {
-                // For a dead player, movement, the character controller and the weapon are
-                // switched off again every frame. This throws if the current slot is empty.
+                // For a dead player, movement, the character controller and the weapon, if the
+                // current slot holds one, are switched off again every frame.
                 GunID z = GetComponentInChildren<GunSelection>().GetGunIDFromCurrentSlot();
-                Animator b = z.gameObject.GetComponent<Animator>();
                 GetComponent<FirstPersonController>().enabled = false;
                 GetComponent<CharacterController>().enabled = false;
-                z.gameObject.SetActive(false);  
-                b.enabled = false;
+
+                if (z != null)
+                {
+                    Animator b = z.gameObject.GetComponent<Animator>();
+                    z.gameObject.SetActive(false);
+                    b.enabled = false;
+                }
             }
         }
 
