@@ -72,9 +72,11 @@ public class GunSelection : MonoBehaviour {
         }
 
         GunID z = spawned.GetComponent<GunID>();
-        // Hides the weapon that is showing before the swap; this throws if the current slot is
-        // empty.
-        GetGunIDFromCurrentSlot().gameObject.SetActive(false);
+        // Hides the weapon that is showing before the swap, if the current slot holds one.
+        if (GetGunIDFromCurrentSlot() != null)
+        {
+            GetGunIDFromCurrentSlot().gameObject.SetActive(false);
+        }
         // The new gun starts hidden so that only SwitchWeaponSlot below decides what is shown.
         z.gameObject.SetActive(false);
 
@@ -162,8 +164,7 @@ public class GunSelection : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns null when the current slot holds no weapon; callers use .gameObject on the result
-    /// without checking.
+    /// Returns null when the current slot holds no weapon; not every caller checks.
     /// </summary>
     public GunID GetGunIDFromCurrentSlot()
     {
