@@ -142,6 +142,8 @@ public class ZombieOrganizer : MonoBehaviour {
             Destroy(zombie.gameObject);
         }
 
+        // Cleared zombies come off the round's count too, so alive plus dead still reaches it.
+        zombiesToBeSpawned -= zombiesDead.Count;
         zombiesDead.RemoveRange(0, zombiesDead.Count);
         occupied.RemoveRange(0, occupied.Count);
     }

@@ -78,17 +78,18 @@ public class JobTests : SceneTest
         Assert.Empty(Zombies());
         Play("wait 2");
         Assert.Single(Zombies());
-        Play("wait 28");
-        Assert.Single(Zombies());
-        Play("wait 2", "wait 92");
-        Assert.Equal(5, Zombies().Length);
-        Assert.Equal(5, Zombies().Select(z => z.GetRandNum()).Distinct().Count());
 
+        // F clears the first dead zombie before the round has spawned in full; the round still ends.
         Zombies()[0].GetComponent<Health>().AdjustHealth(-100);
         Play("wait 3");
-        Assert.Equal("4 Alive / 1 Dead (4 left).", Text("ZombieCountText"));
+        Assert.Equal("0 Alive / 1 Dead (4 left).", Text("ZombieCountText"));
         Play("press F", "wait 1");
+        Assert.Equal("0 Alive / 0 Dead (4 left).", Text("ZombieCountText"));
+        Play("wait 23");
+        Assert.Empty(Zombies());
+        Play("wait 2", "wait 92");
         Assert.Equal(4, Zombies().Length);
+        Assert.Equal(4, Zombies().Select(z => z.GetRandNum()).Distinct().Count());
 
         Array.ForEach(Zombies(), z => z.GetComponent<Health>().AdjustHealth(-100));
         Play("wait 6");
