@@ -96,8 +96,8 @@ public class Player : MonoBehaviour
             float horizontalSpeed = Input.GetAxis("Horizontal");
 
             // Uses whichever axis is stronger, so diagonal input drives the Speed parameter with
-            // its larger part.
-            if (forwardSpeed > 0 || horizontalSpeed > 0)
+            // its larger part; no input sets it to 0.
+            if (forwardSpeed >= 0 || horizontalSpeed >= 0)
             {
                 if (forwardSpeed > horizontalSpeed)
                 {
@@ -113,9 +113,9 @@ public class Player : MonoBehaviour
                 }
             }
                         
-            // This runs after the block above; when one axis is positive and the other negative,
-            // this block's value overwrites the first.
-            if (forwardSpeed < 0 || horizontalSpeed < 0)
+            // This runs after the block above and overwrites its value only when the negative
+            // axis is the stronger one.
+            if (forwardSpeed + horizontalSpeed < 0)
             {
                 if (forwardSpeed < horizontalSpeed)
                 {
