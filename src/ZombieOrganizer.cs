@@ -145,6 +145,7 @@ public class ZombieOrganizer : MonoBehaviour {
         // Cleared zombies come off the round's count too, so alive plus dead still reaches it.
         zombiesToBeSpawned -= zombiesDead.Count;
         zombiesDead.RemoveRange(0, zombiesDead.Count);
-        occupied.RemoveRange(0, occupied.Count);
+        // Frees the spawn points that no living zombie holds.
+        occupied.RemoveAll(i => !zombiesAlive.Exists(z => z.GetRandNum() == i));
     }
 }
