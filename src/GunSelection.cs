@@ -413,11 +413,14 @@ public class GunSelection : MonoBehaviour {
                     items.ObtainItem(gameObject);
                 }
             }        
+            else
+            {
+                player.GetItemStatsHUD().gameObject.SetActive(false);
+            }
         }
         else
         {
-            // The stats panel is hidden only when the ray hits nothing; hitting a collider that is
-            // not an item leaves it showing.
+            // The stats panel is hidden when the ray hits nothing or a collider that is not an item.
             player.GetItemStatsHUD().gameObject.SetActive(false);
             Debug.DrawLine(raycast.origin, raycast.origin + raycast.direction * itemPickupRange, Color.red);
             currentHitObject = null;
