@@ -2,14 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 using System.Collections.Generic;
-
-public static class IEnumerableExtension
-{
-    public static List<T> ToList<T>(this IEnumerable<T> source)
-    {
-        return new List<T>(source);
-    }
-}
+using System.Linq;
 
 /// <summary>
 /// Runs rounds. Round n spawns n*5 zombies, one every 3 seconds, each at a free spawn point.
@@ -38,7 +31,7 @@ public class ZombieOrganizer : MonoBehaviour {
 
     void Start()
     {
-        zombiesAlive = IEnumerableExtension.ToList<Zombie>(GetComponentsInChildren<Zombie>());
+        zombiesAlive = GetComponentsInChildren<Zombie>().ToList();
     }
 
     void Update()
