@@ -43,14 +43,12 @@ public class GunSelection : MonoBehaviour {
     {
         if (primary != GunType.None)
         {
-            GunID z = SpawnNewWeapon(primary).GetComponent<GunID>();
-            primaryWeapon = z;
+            primaryWeapon = SpawnNewWeapon(primary).GetComponent<GunID>();
         }
 
         if (secondary != GunType.None)
         {
-            GunID z = SpawnNewWeapon(secondary).GetComponent<GunID>();
-            secondaryWeapon = z;
+            secondaryWeapon = SpawnNewWeapon(secondary).GetComponent<GunID>();
         }
 
         // Runs after the weapons exist, because GunSettings writes straight into primaryWeapon and
@@ -71,14 +69,14 @@ public class GunSelection : MonoBehaviour {
             return;
         }
 
-        GunID z = spawned.GetComponent<GunID>();
+        GunID newGun = spawned.GetComponent<GunID>();
         // Hides the weapon that is showing before the swap, if the current slot holds one.
         if (GetGunIDFromCurrentSlot() != null)
         {
             GetGunIDFromCurrentSlot().gameObject.SetActive(false);
         }
         // The new gun starts hidden so that only SwitchWeaponSlot below decides what is shown.
-        z.gameObject.SetActive(false);
+        newGun.gameObject.SetActive(false);
 
         switch (slot)
         {
@@ -88,7 +86,7 @@ public class GunSelection : MonoBehaviour {
                     Destroy(primaryWeapon.gameObject);
                 }
 
-                primaryWeapon = z;
+                primaryWeapon = newGun;
                 break;
             case PlayerSlot.secondary:
                 if (secondaryWeapon != null)
@@ -96,7 +94,7 @@ public class GunSelection : MonoBehaviour {
                     Destroy(secondaryWeapon.gameObject);
                 }
 
-                secondaryWeapon = z;
+                secondaryWeapon = newGun;
                 break;
             case PlayerSlot.melee:
                 if (meleeWeapon != null)
@@ -104,7 +102,7 @@ public class GunSelection : MonoBehaviour {
                     Destroy(meleeWeapon.gameObject);
                 }
 
-                meleeWeapon = z;
+                meleeWeapon = newGun;
                 break;
         }
 
@@ -168,22 +166,22 @@ public class GunSelection : MonoBehaviour {
     /// </summary>
     public GunID GetGunIDFromCurrentSlot()
     {
-        GunID z = null;
+        GunID gun = null;
 
         switch (currentSlot)
         {
             case PlayerSlot.primary:
-                z = primaryWeapon;
+                gun = primaryWeapon;
                 break;
             case PlayerSlot.secondary:
-                z = secondaryWeapon;
+                gun = secondaryWeapon;
                 break;
             case PlayerSlot.melee:
-                z = meleeWeapon;
+                gun = meleeWeapon;
                 break;
         }
 
-        return z;
+        return gun;
     }
 
     /// <summary>
@@ -191,31 +189,31 @@ public class GunSelection : MonoBehaviour {
     /// </summary>
     public GunType GetGunTypeFromSlot(PlayerSlot slot)
     {
-        GunType z = GunType.None;
+        GunType type = GunType.None;
 
         switch (slot)
         {
             case PlayerSlot.primary:
                 if (primaryWeapon != null)
                 {
-                    z = primaryWeapon.type;
+                    type = primaryWeapon.type;
                 }
                 break;
             case PlayerSlot.secondary:
                 if (secondaryWeapon != null)
                 {
-                    z = secondaryWeapon.type;
+                    type = secondaryWeapon.type;
                 }
                 break;
             case PlayerSlot.melee:
                 if (meleeWeapon != null)
                 {
-                    z = meleeWeapon.type;
+                    type = meleeWeapon.type;
                 }
                 break;
         }
 
-        return z;
+        return type;
     }
 
     /// <summary>
@@ -227,7 +225,7 @@ public class GunSelection : MonoBehaviour {
     {
         if (keys.Length > 0)
         {
-            List<string> z = new List<string>();
+            List<string> applied = new List<string>();
 
             for (int i = 0; i < keys.Length; i++)
             { 
@@ -235,69 +233,69 @@ public class GunSelection : MonoBehaviour {
                 //Odd values are the even index numbers.
                 if ((i & 1) == 0)
                 {
-                    string w = keys[i];
-                    int  v = int.Parse(keys[i + 1]);
+                    string key = keys[i];
+                    int value = int.Parse(keys[i + 1]);
 
                     // Names that match nothing are ignored without any message. A name for an
                     // empty slot throws a NullReferenceException.
-                    if (w == "primary_startAmmo")
+                    if (key == "primary_startAmmo")
                     {
-                        primaryWeapon.startAmmo = v;
-                        z.Add(w + ":" + v);
+                        primaryWeapon.startAmmo = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "secondary_startAmmo")
+                    if (key == "secondary_startAmmo")
                     {
-                        secondaryWeapon.startAmmo = v;
-                        z.Add(w + ":" + v);
+                        secondaryWeapon.startAmmo = value;
+                        applied.Add(key + ":" + value);
                     }
                     
-                    if (w == "primary_startMagazine")
+                    if (key == "primary_startMagazine")
                     {
-                        primaryWeapon.startMagazine = v;
-                        z.Add(w + ":" + v);
+                        primaryWeapon.startMagazine = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "secondary_startMagazine")
+                    if (key == "secondary_startMagazine")
                     {
-                        secondaryWeapon.startMagazine = v;
-                        z.Add(w + ":" + v);
+                        secondaryWeapon.startMagazine = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "primary_damage")
+                    if (key == "primary_damage")
                     {
-                        primaryWeapon.damage = v;
-                        z.Add(w + ":" + v);
+                        primaryWeapon.damage = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "secondary_damage")
+                    if (key == "secondary_damage")
                     {
-                        secondaryWeapon.damage = v;
-                        z.Add(w + ":" + v);
+                        secondaryWeapon.damage = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "melee_damage")
+                    if (key == "melee_damage")
                     {
-                        meleeWeapon.damage = v;
-                        z.Add(w + ":" + v);
+                        meleeWeapon.damage = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "primary_weaponHitRange")
+                    if (key == "primary_weaponHitRange")
                     {
-                        primaryWeapon.weaponHitRange = v;
-                        z.Add(w + ":" + v);
+                        primaryWeapon.weaponHitRange = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "secondary_weaponHitRange")
+                    if (key == "secondary_weaponHitRange")
                     {
-                        secondaryWeapon.weaponHitRange = v;
-                        z.Add(w + ":" + v);
+                        secondaryWeapon.weaponHitRange = value;
+                        applied.Add(key + ":" + value);
                     }
 
-                    if (w == "melee_weaponHitRange")
+                    if (key == "melee_weaponHitRange")
                     {
-                        meleeWeapon.weaponHitRange = v;
-                        z.Add(w + ":" + v);
+                        meleeWeapon.weaponHitRange = value;
+                        applied.Add(key + ":" + value);
                     }
                 }
             }
@@ -305,23 +303,23 @@ public class GunSelection : MonoBehaviour {
             // Builds a log line such as "primary_damage:40, melee_weaponHitRange:2.". Entries are
             // matched by string, so an entry equal to the last one also ends with "." instead of
             // ", ".
-            string y = null;
+            string message = null;
 
-            foreach (string x in z)
+            foreach (string setting in applied)
             {
-                if (x != z[z.Count - 1])
+                if (setting != applied[applied.Count - 1])
                 {
-                    y += x + ", ";
+                    message += setting + ", ";
                 }
                 else
                 {
-                    y += x + ".";
+                    message += setting + ".";
                 }
             }
 
-            // If keys were given but none matched, y stays null and the log shows nothing after
-            // the colon.
-            Debug.Log("Custom Gun Settings: " + y);
+            // If keys were given but none matched, message stays null and the log shows nothing
+            // after the colon.
+            Debug.Log("Custom Gun Settings: " + message);
         }
         else
         {
@@ -334,11 +332,11 @@ public class GunSelection : MonoBehaviour {
     {
         // Only finds active children by default, which is enough here because the goal is to hide
         // whatever is currently visible.
-        GunID[] a = GetComponentsInChildren<GunID>();
+        GunID[] guns = GetComponentsInChildren<GunID>();
 
-        foreach (GunID b in a)
+        foreach (GunID gun in guns)
         {
-            b.gameObject.SetActive(false);
+            gun.gameObject.SetActive(false);
         }
     }
 
@@ -377,11 +375,11 @@ public class GunSelection : MonoBehaviour {
             return null;
         }
 
-        GameObject Clone = Instantiate(Resources.Load(path) as GameObject, gameObject.transform) as GameObject;
-        Clone.transform.localPosition = CustomWeaponPositions(type);
-        Clone.transform.localRotation = Quaternion.identity;
+        GameObject clone = Instantiate(Resources.Load(path) as GameObject, gameObject.transform) as GameObject;
+        clone.transform.localPosition = CustomWeaponPositions(type);
+        clone.transform.localRotation = Quaternion.identity;
 
-        return Clone;
+        return clone;
     }
 
     /// <summary>
@@ -445,17 +443,17 @@ public class GunSelection : MonoBehaviour {
             itemStatsImage.color = new Color(0,0,1,0.4f);
         }
         
-        foreach(GameObject a in itemStats.objects)
+        foreach(GameObject o in itemStats.objects)
         {
-            Text z = a.GetComponent<Text>();
+            Text text = o.GetComponent<Text>();
 
-            switch (a.name)
+            switch (o.name)
             {
                 case "ItemNameText":
-                    z.text = item.gunType.ToString();
+                    text.text = item.gunType.ToString();
                     break;
                 case "ItemPriceText":
-                    z.text = item.price.ToString();
+                    text.text = item.price.ToString();
                     break;
             }
             itemStats.gameObject.SetActive(true);
