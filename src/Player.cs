@@ -79,18 +79,18 @@ public class Player : MonoBehaviour
         secondaryWeapon = gunSelection.GetGunTypeFromSlot(PlayerSlot.secondary);
         meleeWeapon = gunSelection.GetGunTypeFromSlot(PlayerSlot.melee);
 
-        GunID z = gunSelection.GetGunIDFromCurrentSlot();
-        Health h = GetComponent<Health>();
-        CursorLock cl = HUDClone.GetComponent<CursorLock>();
-        Contents c = HUDClone.GetComponent<Contents>();
+        GunID gun = gunSelection.GetGunIDFromCurrentSlot();
+        Health health = GetComponent<Health>();
+        CursorLock cursorLock = HUDClone.GetComponent<CursorLock>();
+        Contents hud = HUDClone.GetComponent<Contents>();
 
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            c.Escape();
+            hud.Escape();
             MouseSettings();
         }
 
-        if (h.isAlive && cl.lockCursor)
+        if (health.isAlive && cursorLock.lockCursor)
         {
             float forwardSpeed = Input.GetAxis("Vertical");
             float horizontalSpeed = Input.GetAxis("Horizontal");
@@ -148,7 +148,7 @@ public class Player : MonoBehaviour
             
             if (Input.GetMouseButton(0))
             {
-                if (z.currentAmmo > 0)
+                if (gun.currentAmmo > 0)
                 {
                     WeaponAnimation("bool", "isShooting", true);
                 }
@@ -164,7 +164,7 @@ public class Player : MonoBehaviour
             }
             // A reload is allowed only when the magazine is not full and at least one spare
             // magazine is left. Only the animation is started here.
-            if (Input.GetKeyDown(KeyCode.R) && z.currentAmmo != z.startAmmo && z.currentMagazine != 0)
+            if (Input.GetKeyDown(KeyCode.R) && gun.currentAmmo != gun.startAmmo && gun.currentMagazine != 0)
             {
                 StartCoroutine(Reload());
             }
@@ -190,17 +190,17 @@ public class Player : MonoBehaviour
                 SwitchCurrentGun(PlayerSlot.secondary);
             }
         }
-        else if (!h.isAlive && cl.lockCursor && !oneShot_dead)
+        else if (!health.isAlive && cursorLock.lockCursor && !oneShot_dead)
         {
             oneShot_dead = true;
-            cl.SetCursorLock(false);
-            c.SetObjectsActiveStatus(true,"dead_panel");
+            cursorLock.SetCursorLock(false);
+            hud.SetObjectsActiveStatus(true,"dead_panel");
             MouseSettings();
         }
 
         healthText.text = "Health: " + GetComponent<Health>().currentHealth.ToString();
-        ammoText.text = "Ammo: " + z.currentAmmo + "/" + z.startAmmo;
-        magazineText.text = "Magazines: " + z.currentMagazine + "/" + z.startMagazine;
+        ammoText.text = "Ammo: " + gun.currentAmmo + "/" + gun.startAmmo;
+        magazineText.text = "Magazines: " + gun.currentMagazine + "/" + gun.startMagazine;
         pointsText.text = "Points: " + points.ToString();
         roundNumberText.text = "Round Number: " + zo.roundNumber;
         // "left" means zombies not yet killed this round, counting the ones still alive and the
@@ -228,18 +228,17 @@ public class Player : MonoBehaviour
     /// </summary>
     public void WeaponAnimation(string animType, string animKey, params object[] value)
     {
-        GameObject z = gunSelection.GetGunIDFromCurrentSlot().gameObject;
-        Animator b = z.GetComponent<Animator>();
+        Animator animator = gunSelection.GetGunIDFromCurrentSlot().GetComponent<Animator>();
 
         if (animType == "bool")
         {
             // The value's boxed type must match exactly; passing 1 (an int) where a float is
             // expected throws an InvalidCastException.
-            b.SetBool(animKey, (bool)value[0]);
+            animator.SetBool(animKey, (bool)value[0]);
         }
         if (animType == "int")
         {
-            b.SetInteger(animKey, (int)value[0]);
+            animator.SetInteger(animKey, (int)value[0]);
         }
         if (animType == "float")
         {
@@ -250,23 +249,23 @@ public class Player : MonoBehaviour
                     float forwardSpeed = (float)value[0];
                     if (forwardSpeed < 0)
                     {
-                        b.SetFloat(animKey, -forwardSpeed);
+                        animator.SetFloat(animKey, -forwardSpeed);
                     }
                     else
                     {
-                        b.SetFloat(animKey, forwardSpeed);
+                        animator.SetFloat(animKey, forwardSpeed);
                     }
                 }
             }
             else
             {
-                b.SetFloat(animKey, (float)value[0]);
+                animator.SetFloat(animKey, (float)value[0]);
             }
             
         }
         if (animType == "trigger")
         {
-            b.SetTrigger(animKey);
+            animator.SetTrigger(animKey);
         }
     }
 
@@ -286,40 +285,40 @@ public class Player : MonoBehaviour
     /// </summary>
     public void SpawnHUD()
     {
-        GameObject z = (Resources.Load("HUD")) as GameObject;
-        HUDClone = Instantiate(z) as GameObject;
+        GameObject hud = Resources.Load("HUD") as GameObject;
+        HUDClone = Instantiate(hud) as GameObject;
         Contents contents = HUDClone.GetComponent<Contents>();
 
-        foreach (GameObject a in contents.objects)
+        foreach (GameObject o in contents.objects)
         {
-            string s = a.name;
-            if (s == "HealthText")
+            string objectName = o.name;
+            if (objectName == "HealthText")
             {
-                healthText = a.GetComponent<Text>();
+                healthText = o.GetComponent<Text>();
             }
-            if (s == "AmmoText")
+            if (objectName == "AmmoText")
             {
-                ammoText = a.GetComponent<Text>();
+                ammoText = o.GetComponent<Text>();
             }
-            if (s == "MagazineText")
+            if (objectName == "MagazineText")
             {
-                magazineText = a.GetComponent<Text>();
+                magazineText = o.GetComponent<Text>();
             }
-            if (s == "PointsText")
+            if (objectName == "PointsText")
             {
-                pointsText = a.GetComponent<Text>();
+                pointsText = o.GetComponent<Text>();
             }
-            if (s == "ItemStats")
+            if (objectName == "ItemStats")
             {
-                itemStats = a.GetComponent<Contents>();
+                itemStats = o.GetComponent<Contents>();
             }
-            if (s == "RoundNumberText")
+            if (objectName == "RoundNumberText")
             {
-                roundNumberText = a.GetComponent<Text>();
+                roundNumberText = o.GetComponent<Text>();
             }
-            if (s == "ZombieCountText")
+            if (objectName == "ZombieCountText")
             {
-                zombieCountText = a.GetComponent<Text>();
+                zombieCountText = o.GetComponent<Text>();
             }
         }
     }
@@ -330,26 +329,26 @@ public class Player : MonoBehaviour
     public float GetReloadTime()
     {
         GunType type = gunSelection.GetGunTypeFromSlot(currentWeapon);
-        float f = 0;
+        float reloadTime = 0;
         switch (type)
         {
             case GunType.AK47:
-                f = 3.167f;
+                reloadTime = 3.167f;
                     break;
             case GunType.MP5:
-                f = 3.333f;
+                reloadTime = 3.333f;
                 break;
             case GunType.M9:
-                f = 2.5f;
+                reloadTime = 2.5f;
                 break;
             case GunType.M16:
-                f = 3.333f;
+                reloadTime = 3.333f;
                 break;
             case GunType.MK11:
-                f = 3.1f;
+                reloadTime = 3.1f;
                 break;
         }
-        return f;
+        return reloadTime;
     }
 
     public Contents GetItemStatsHUD()
@@ -363,11 +362,11 @@ public class Player : MonoBehaviour
     /// </summary>
     public void MouseSettings()
     {
-        CursorLock cl = HUDClone.GetComponent<CursorLock>();
-        GunID z = GetComponentInChildren<GunSelection>().GetGunIDFromCurrentSlot();
-        Animator b = z.gameObject.GetComponent<Animator>();
-        GetComponent<FirstPersonController>().enabled = cl.lockCursor;
-        GetComponent<CharacterController>().enabled = cl.lockCursor;
-        b.enabled = cl.lockCursor;
+        CursorLock cursorLock = HUDClone.GetComponent<CursorLock>();
+        GunID gun = GetComponentInChildren<GunSelection>().GetGunIDFromCurrentSlot();
+        Animator animator = gun.gameObject.GetComponent<Animator>();
+        GetComponent<FirstPersonController>().enabled = cursorLock.lockCursor;
+        GetComponent<CharacterController>().enabled = cursorLock.lockCursor;
+        animator.enabled = cursorLock.lockCursor;
     }
 }
