@@ -35,12 +35,12 @@ public class Health : MonoBehaviour {
         {
             // Requires a MeshRenderer on every entity, including players, even though only zombies
             // use it here.
-            MeshRenderer mat = GetComponent<MeshRenderer>();
+            MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
 
             if (entityType == EntityType.zombie)
             {
                 Zombie zombie = GetComponent<Zombie>();
-                mat.material.color = Color.blue;
+                meshRenderer.material.color = Color.blue;
 
                 if (!zombie.canMove)
                 {
@@ -51,12 +51,12 @@ public class Health : MonoBehaviour {
         }
         else if (!isAlive)
         {
-            MeshRenderer mat = GetComponent<MeshRenderer>();
+            MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
             
             if (entityType == EntityType.zombie)
             {
                 Zombie zombie = GetComponent<Zombie>();
-                mat.material.color = Color.red;
+                meshRenderer.material.color = Color.red;
 
                 if (zombie.canMove)
                 {
@@ -68,15 +68,15 @@ public class Health : MonoBehaviour {
             {
                 // For a dead player, movement, the character controller and the weapon, if the
                 // current slot holds one, are switched off again every frame.
-                GunID z = GetComponentInChildren<GunSelection>().GetGunIDFromCurrentSlot();
+                GunID gun = GetComponentInChildren<GunSelection>().GetGunIDFromCurrentSlot();
                 GetComponent<FirstPersonController>().enabled = false;
                 GetComponent<CharacterController>().enabled = false;
 
-                if (z != null)
+                if (gun != null)
                 {
-                    Animator b = z.gameObject.GetComponent<Animator>();
-                    z.gameObject.SetActive(false);
-                    b.enabled = false;
+                    Animator animator = gun.gameObject.GetComponent<Animator>();
+                    gun.gameObject.SetActive(false);
+                    animator.enabled = false;
                 }
             }
         }

@@ -75,33 +75,33 @@ public class Zombie : MonoBehaviour {
     }
 
     /// <summary>
-    /// The first call picks g[0] even if that player is dead. Later calls switch only to a strictly
-    /// closer living player, so a target that dies is kept until someone is closer.
+    /// The first call picks players[0] even if that player is dead. Later calls switch only to a
+    /// strictly closer living player, so a target that dies is kept until someone is closer.
     /// </summary>
-    public void SetTarget(GameObject[] g)
+    public void SetTarget(GameObject[] players)
     {
         if (closestTarget != null)
         {
-            for (int i = 0; i < g.Length; i++)
+            for (int i = 0; i < players.Length; i++)
             {
-                GameObject temp = g[i];
+                GameObject player = players[i];
 
-                if (temp.GetComponent<Health>().isAlive)
+                if (player.GetComponent<Health>().isAlive)
                 {
-                    float tempDistance = Vector3.Distance(transform.position, temp.transform.position);
+                    float playerDistance = Vector3.Distance(transform.position, player.transform.position);
                     float currentDistance = Vector3.Distance(transform.position, closestTarget.transform.position);
 
-                    if (tempDistance < currentDistance)
+                    if (playerDistance < currentDistance)
                     {
-                        ai.target = temp.transform;
-                        closestTarget = temp;
+                        ai.target = player.transform;
+                        closestTarget = player;
                     }
                 }
             }
         }
         else
         {
-            closestTarget = g[0];
+            closestTarget = players[0];
         }
     }
 
@@ -112,8 +112,8 @@ public class Zombie : MonoBehaviour {
             // The first hit is immediate. The next call with canAttack false starts the cooldown,
             // so attacks are spaced by about attackCooldownTime.
             canAttack = false;
-            Health h = closestTarget.GetComponent<Health>();
-            h.AdjustHealth(-damage);
+            Health health = closestTarget.GetComponent<Health>();
+            health.AdjustHealth(-damage);
         }
         else if (!canAttack && closestTarget != null)
         {
