@@ -96,15 +96,15 @@ public class ZombieOrganizer : MonoBehaviour {
                 yield return null;
             }
 
-            GameObject zombieClone = (Resources.Load("Zombie") as GameObject);
+            GameObject zombiePrefab = Resources.Load("Zombie") as GameObject;
             Vector3 spawnPosition = NewZombiePosition();
-            GameObject z = Instantiate(zombieClone, spawnPosition, Quaternion.identity, this.gameObject.transform) as GameObject;
-            Zombie zom = z.GetComponent<Zombie>();
+            GameObject zombieObject = Instantiate(zombiePrefab, spawnPosition, Quaternion.identity, this.gameObject.transform) as GameObject;
+            Zombie zombie = zombieObject.GetComponent<Zombie>();
             // NewZombiePosition has just appended the chosen index, so the last entry of occupied
             // is this zombie's spawn point.
-            zom.SetRandNum(occupied[occupied.Count - 1]);
-            z.name = "Zombie #" + (i + 1);
-            zombiesAlive.Add(zom);
+            zombie.SetRandNum(occupied[occupied.Count - 1]);
+            zombieObject.name = "Zombie #" + (i + 1);
+            zombiesAlive.Add(zombie);
             yield return new WaitForSeconds(3);
         }
     }
@@ -115,16 +115,16 @@ public class ZombieOrganizer : MonoBehaviour {
     /// </summary>
     public Vector3 NewZombiePosition()
     {
-        int z = Random.Range(0, zombieSpawns.Length);  
+        int index = Random.Range(0, zombieSpawns.Length);  
 
-        while (occupied.Contains(z))
+        while (occupied.Contains(index))
         {
-            z = Random.Range(0, zombieSpawns.Length);
+            index = Random.Range(0, zombieSpawns.Length);
         }
 
-        occupied.Add(z);   
+        occupied.Add(index);   
 
-        return zombieSpawns[z].transform.position;
+        return zombieSpawns[index].transform.position;
     }
 
     public void DeletePreviousRoundZombies()
@@ -139,6 +139,6 @@ public class ZombieOrganizer : MonoBehaviour {
         zombiesToBeSpawned -= zombiesDead.Count;
         zombiesDead.RemoveRange(0, zombiesDead.Count);
         // Frees the spawn points that no living zombie holds.
-        occupied.RemoveAll(i => !zombiesAlive.Exists(z => z.GetRandNum() == i));
+        occupied.RemoveAll(i => !zombiesAlive.Exists(alive => alive.GetRandNum() == i));
     }
 }
