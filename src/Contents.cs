@@ -56,18 +56,18 @@ public class Contents : MonoBehaviour {
     /// <returns></returns>
     public GameObject GetSpecificObject(string objectName)
     {
-        GameObject temp = null;
+        GameObject found = null;
 
         // With duplicate names the last match wins; an empty array returns null.
         foreach (GameObject o in objects)
         {
             if (o.name == objectName)
             {
-                temp = o;
+                found = o;
             }
         }
 
-        return temp;
+        return found;
     }
 
     public void Escape()

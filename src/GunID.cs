@@ -132,27 +132,27 @@ public class GunID : MonoBehaviour
     /// <returns>Acceptable int for ray</returns>
     public int HitRange()
     {
-        int temp;
+        int range;
 
         // Only -1 maps to 100; any other value, zero or negative included, is used unchanged.
         if(weaponHitRange == -1)
         {
-            temp = 100;
+            range = 100;
         }
         else
         {
-            temp = weaponHitRange;
+            range = weaponHitRange;
         }
 
-        return temp;
+        return range;
     }
 
     public void Sounds()
     {
         // The prefab is loaded from a Resources folder on every shot and spawned at the gun's
         // position.
-        GameObject o = Resources.Load("InstantiatedSound") as GameObject;
-        GameObject soundObj = Instantiate(o, gameObject.transform.position, Quaternion.identity) as GameObject;
+        GameObject prefab = Resources.Load("InstantiatedSound") as GameObject;
+        GameObject soundObj = Instantiate(prefab, gameObject.transform.position, Quaternion.identity) as GameObject;
         InstantiatedSoundController iSound = soundObj.GetComponent<InstantiatedSoundController>();
         iSound.InstantiateSound(sound);
     }

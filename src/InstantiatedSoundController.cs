@@ -24,14 +24,14 @@ public class InstantiatedSoundController : MonoBehaviour {
         source.clip = clip;
         // Uses the clip length read before playback; a clip with a pitch other than 1 would end at
         // a different time than the destroy.
-        float f = source.clip.length;
+        float length = source.clip.length;
         source.Play();
-        StartCoroutine(DestroyAfter(f));
+        StartCoroutine(DestroyAfter(length));
     }
 
-    private IEnumerator DestroyAfter(float f)
+    private IEnumerator DestroyAfter(float length)
     {
-        yield return new WaitForSeconds(f);
+        yield return new WaitForSeconds(length);
         Destroy(this.gameObject);
     }
 

@@ -46,19 +46,19 @@ public class Items : MonoBehaviour {
     /// </summary>
     public string[] SetGunSettingsByPlayerSlot(string[] keys, PlayerSlot ps)
     {
-        string s = null;
+        string prefix = null;
 
         if (ps == PlayerSlot.primary)
         {
-            s = "primary_";
+            prefix = "primary_";
         }
         if (ps == PlayerSlot.secondary)
         {
-            s = "secondary_";
+            prefix = "secondary_";
         }
         if (ps == PlayerSlot.melee)
         {
-            s = "melee_";
+            prefix = "melee_";
         }
 
         for (int i = 0; i < keys.Length; i++)
@@ -67,9 +67,9 @@ public class Items : MonoBehaviour {
             {
                 // Names that already contain the prefix are left as they are, so running this
                 // twice does not prefix a name twice.
-                if (!keys[i].Contains(s))
+                if (!keys[i].Contains(prefix))
                 {
-                    keys[i] = s + keys[i];
+                    keys[i] = prefix + keys[i];
                 }
             } 
         }
