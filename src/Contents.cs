@@ -115,12 +115,12 @@ public class Contents : MonoBehaviour {
     /// Array to set each object active or inactive
     /// </summary>
     /// <param name="status">Bool for set true or false</param>
-    public void SetObjectsActiveStatus(bool status, params string[] s)
+    public void SetObjectsActiveStatus(bool status, params string[] names)
     {
         // Only the first name is read; any further names are ignored.
-        if(s.Length > 0)
+        if(names.Length > 0)
         {
-            if(s[0] == "pause_panel")
+            if(names[0] == "pause_panel")
             {
                 foreach (GameObject o in objects)
                 {
@@ -141,7 +141,7 @@ public class Contents : MonoBehaviour {
                 }
             }
 
-            if (s[0] == "dead_panel")
+            if (names[0] == "dead_panel")
             {
                 foreach (GameObject o in objects)
                 {
