@@ -1,4 +1,4 @@
-// The start: it does the engine's part and no more. It builds the scene and the prefabs that
+// The example does the engine's part and no more. It builds the scene and the prefabs that
 // Resources.Load asks for, stands for the guns' animation clips, and runs frames of 0.1 s, one for
 // each command read from standard input, printing the screen as text after each.
 using System;

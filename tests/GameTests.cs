@@ -57,8 +57,8 @@ public abstract class SceneTest
     }
 }
 
-// One test a job.
-public class JobTests : SceneTest
+// One test for each thing the game does.
+public class GameTests : SceneTest
 {
     [Fact]
     public void Start_GivesBothGunsWithTheCustomSettingsAndShowsTheHud()
